@@ -7,15 +7,18 @@ namespace CalFileConverter
 {
     class Program
     {
-        public static void Main()
+        public static void Main(string[] args)
         {
             Console.WriteLine("Searching for .cal files with outdated formats...");
+
+            // the folder that holds ProgramData: the first argument, else the system drive
+            var root = args.Length > 0 ? args[0] : Path.GetPathRoot(Environment.SystemDirectory);
 
             // get all relevant cal files
             var paths =
                 new[] { "TRX1", "TRX2", "TRX3", "TRX4" }
                     .SelectMany(x =>
-                        Directory.GetFiles(Path.Combine(Path.GetPathRoot(Environment.SystemDirectory), "ProgramData",
+                        Directory.GetFiles(Path.Combine(root, "ProgramData",
                             "Keysight", "S9100A", x), "*.cal"))
                     .Where(IsOldFileFormat);
 
