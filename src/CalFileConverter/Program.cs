@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -66,7 +67,7 @@ namespace CalFileConverter
 
                 for (int i = 0; i < count; i++)
                 {
-                    ret.Add((double.Parse(NextToken(sr)), float.Parse(NextToken(sr))));
+                    ret.Add((double.Parse(NextToken(sr), CultureInfo.InvariantCulture), float.Parse(NextToken(sr), CultureInfo.InvariantCulture)));
                     sr.ReadLine();
                 }
 
@@ -79,7 +80,7 @@ namespace CalFileConverter
             using (var sr = new StreamWriter(path))
             {
                 foreach (var (freq, amp) in values)
-                    sr.WriteLine($"{freq},{amp}");
+                    sr.WriteLine(FormattableString.Invariant($"{freq},{amp}"));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -19,6 +20,7 @@ namespace CalFileConverter.Tests
         [Fact]
         public void ConvertsOldFilesAndLeavesNewOnes()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // comma decimals: the files keep dots
             var root = MakeRoot();
             var old = Path.Combine(Trx(root, 1), "a.cal");
             var current = Path.Combine(Trx(root, 3), "b.cal");
