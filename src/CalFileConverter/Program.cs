@@ -77,10 +77,10 @@ namespace CalFileConverter
 
         static void WriteNewCalFile(IEnumerable<(double Frequency, float Amplitude)> values, string path)
         {
-            using (var sr = new StreamWriter(path))
+            using (var sw = new StreamWriter(path))
             {
                 foreach (var (freq, amp) in values)
-                    sr.WriteLine(FormattableString.Invariant($"{freq},{amp}"));
+                    sw.WriteLine(FormattableString.Invariant($"{freq},{amp}"));
             }
         }
 
